@@ -27,6 +27,11 @@ public class CameraFollow : MonoBehaviour
     public bool shouldFollowPlayer;
     bool startRace;
 
+    void Start()
+    {
+        StartCoroutine(PanCameraBeforeGame());
+    }
+
     void FixedUpdate()
     {
         if (!shouldFollowPlayer || carRb == null) {return;}
@@ -78,11 +83,9 @@ public class CameraFollow : MonoBehaviour
         transform.position = beforeGamePositions[0].position; transform.rotation = beforeGamePositions[0].rotation;
 
         Vector3 newPos = Vector3.zero;
-        // currentDist is not reset per target, so after the first target is reached each later
-        // target gets exactly one step before the loop moves on.
-        float currentDist = float.MaxValue;
         for (int targetIndex = 1; targetIndex < beforeGamePositions.Length; ++targetIndex)
         {
+            float currentDist = float.MaxValue;
             while (currentDist > threshHoldDistance)
             {
                 // Movement is flat on XZ; height is set from the ground below, and arrival is
