@@ -200,6 +200,8 @@ public class ButtonFunctions : MonoBehaviour
 
     public void LoadScene(string levelToLoad)
     {
+        // The pause menu stops time; the scene that is loaded runs again.
+        Time.timeScale = 1;
         SceneManager.LoadScene(levelToLoad);
     }
 
@@ -211,6 +213,7 @@ public class ButtonFunctions : MonoBehaviour
     public void ReloadScene()
     {
         PlayerPrefs.SetInt("gamesWithoutWin", PlayerPrefs.GetInt("gamesWithoutWin", 0) + 1);
+        Time.timeScale = 1;
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 

@@ -167,14 +167,14 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal object waitingFor;
-        internal float resumeAt;
+        internal double resumeAt;
         internal bool done;
 
         internal void Step()
         {
             done = !routine.MoveNext();
             waitingFor = done ? null : routine.Current;
-            if (waitingFor is WaitForSeconds wait) { resumeAt = Time.time + wait.seconds; }
+            if (waitingFor is WaitForSeconds wait) { resumeAt = Time.clock + wait.seconds; }
         }
     }
 
@@ -202,7 +202,7 @@ namespace UnityEngine
         {
             SceneManagement.SceneManager.LoadPending();
             Time.deltaTime = 0.02f * Time.timeScale;
-            Time.time += Time.deltaTime;
+            Time.clock += Time.deltaTime;
             if (Time.timeScale > 0)
             {
                 Send("FixedUpdate");
@@ -210,7 +210,7 @@ namespace UnityEngine
                 Resume(c => c.waitingFor is WaitForFixedUpdate);
             }
             Send("Update");
-            Resume(c => c.waitingFor == null || c.waitingFor is WaitForSeconds && Time.time >= c.resumeAt - 1e-4f);
+            Resume(c => c.waitingFor == null || c.waitingFor is WaitForSeconds && Time.clock >= c.resumeAt - 1e-6);
             Resume(c => c.waitingFor is WaitForEndOfFrame);
             Input.tapped = false;
         }
@@ -263,7 +263,9 @@ namespace UnityEngine
     {
         public static float timeScale = 1;
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
+        // Kept in double, so that timed waits end on the frame they should.
+        internal static double clock;
+        public static float time => (float)clock;
         public static float fixedDeltaTime => 0.02f;
     }
 
