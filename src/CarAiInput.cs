@@ -7,7 +7,7 @@ using UnityEngine;
 public class CarAiInput : CarInput
 {
     [Tooltip("The most throttle the AI gives.")] public float maxVerticalInput = 1;
-    [Tooltip("How hard the AI steers for a given angle to its target.")] public float steeringFactor = 2;
+    [Tooltip("How hard the AI steers for a given angle to its target.")][SerializeField] float steeringFactor = 2;
     WaypointSpeeds waypointSpeeds;
     Rigidbody rb;
 

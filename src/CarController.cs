@@ -13,9 +13,9 @@ public class CarController : MonoBehaviour
     [Tooltip("Force backward at full reverse.")] public float reverseForce = 10;
     [Tooltip("Degrees per second the car turns at full steering.")] public float turnRate = 60;
     [Tooltip("Health of an undamaged car.")] public float maxHealth = 100;
-    [Tooltip("Health lost per unit of the speed at which something is hit.")] public float damagePerSpeed = 2;
-    [Tooltip("Seconds a wrecked car waits before it is put back on the track.")] public float resetDelay = 1;
-    [Tooltip("What each upgrade level adds to drive force, turn rate or health, as a fraction.")] public float upgradeStep = 0.1f;
+    [Tooltip("Health lost per unit of the speed at which something is hit.")][SerializeField] float damagePerSpeed = 2;
+    [Tooltip("Seconds a wrecked car waits before it is put back on the track.")][SerializeField] float resetDelay = 1;
+    [Tooltip("What each upgrade level adds to drive force, turn rate or health, as a fraction.")][SerializeField] float upgradeStep = 0.1f;
     public float health;
     public bool isResetingCar;
     public int numberOfCrashes;

@@ -46,11 +46,11 @@ public class GameTests
         return Find<CarController>("PlayerCar");
     }
 
-    static void CrossCheckpoints(params int[] checkpoints)
+    static void CrossCheckpoints(string car, params int[] checkpoints)
     {
         foreach (int checkpoint in checkpoints)
         {
-            Find<Transform>("PlayerCar").position = GameObject.Find(checkpoint.ToString()).transform.position;
+            Find<Transform>(car).position = GameObject.Find(checkpoint.ToString()).transform.position;
             Engine.Frame();
         }
     }
@@ -310,17 +310,18 @@ public class GameTests
     {
         PlayerPrefs.SetString("difficulty", "medium");
         RaceFromGo();
-        CrossCheckpoints(0, 1, 2, 3, 0, 1, 2, 3);
+        CrossCheckpoints("Rival1", 0, 1, 2, 3, 0, 1, 2, 3, 0);
+        CrossCheckpoints("PlayerCar", 0, 1, 2, 3, 0, 1, 2, 3);
         Assert.Contains("LapText: Lap 2/2", Screen);
-        CrossCheckpoints(0);
-        Assert.Contains("PlayerPositionText: 1st", Screen);
+        CrossCheckpoints("PlayerCar", 0);
+        Assert.Contains("PlayerPositionText: 2nd", Screen);
         Do("wait 4");
-        Assert.Matches(@"LeftText: Finish: 1st \| Time: 00:00:\d\d \| Car resets: 0 \| Cash gained: 1200", Screen);
-        Assert.Matches(@"RightText: Time \| 00:00:\d\d \| --:--:-- \|", Screen);
-        Assert.Equal(1200, Cash);
-        Assert.Equal(3, PlayerPrefs.GetInt("numberOfStars"));
-        Assert.All(Find<ResultPage>("ResultPage").starImages, star => Assert.Equal("YellowStar", star.sprite.name));
-        Assert.Equal(new Vector2(2.5f, 405), Find<RectTransform>("BehindPlayerTime").offsetMin);
+        Assert.Matches(@"LeftText: Finish: 2nd \| Time: 00:00:\d\d \| Car resets: 0 \| Cash gained: 1000", Screen);
+        Assert.Matches(@"RightText: Time \| 00:00:\d\d \| 00:00:\d\d \| --:--:-- \|", Screen);
+        Assert.Equal(1000, Cash);
+        Assert.Equal(2, PlayerPrefs.GetInt("numberOfStars"));
+        Assert.Equal(new[] { "GrayStar", "YellowStar", "YellowStar" }, Find<ResultPage>("ResultPage").starImages.Select(star => star.sprite.name));
+        Assert.Equal(new Vector2(2.5f, 325), Find<RectTransform>("BehindPlayerTime").offsetMin);
         float[] opacity = Enumerable.Range(0, 20).Select(_ => { Engine.Frame(); return Find<UnityEngine.UI.Image>("BehindPlayerTime").color.a; }).ToArray();
         Assert.True(opacity.Max() > 0.9f && opacity.Skip(10).Min() < 0.1f);
     }
@@ -329,7 +330,7 @@ public class GameTests
     public void CheckpointsOutOfOrderCountNothing()
     {
         RaceFromGo();
-        CrossCheckpoints(0, 2, 3, 0);
+        CrossCheckpoints("PlayerCar", 0, 2, 3, 0);
         Assert.Equal(1, Find<PositionTracker>("PlayerCar").currentLap);
         Assert.Equal(0, Find<PositionTracker>("PlayerCar").lastCrossedCheckpoint);
     }
