@@ -39,7 +39,11 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent)
         {
             GameObject copy = new GameObject(original.name + "(Clone)") { tag = original.tag, layer = original.layer };
-            foreach (Component c in original.components.Skip(1)) { copy.Add((Component)c.MemberwiseClone()); }
+            foreach (Component c in original.components.Skip(1))
+            {
+                Component clone = copy.Add((Component)c.MemberwiseClone());
+                if (clone is MonoBehaviour behaviour) { behaviour.started = false; }
+            }
             copy.transform.position = position;
             copy.transform.rotation = rotation;
             copy.transform.SetParent(parent);
