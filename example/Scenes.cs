@@ -159,7 +159,7 @@ public static class Scenes
 
     static GameObject Ui(string name, Transform parent, bool active = true, string tag = "Untagged")
     {
-        GameObject g = new GameObject(name) { tag = tag };
+        GameObject g = Make(name, Vector3.zero, tag);
         g.AddComponent<RectTransform>();
         g.transform.SetParent(parent);
         g.SetActive(active);

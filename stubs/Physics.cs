@@ -92,14 +92,15 @@ namespace UnityEngine
                 // Slabs: the ray enters the box at the latest of its entries into the three slabs.
                 float near = 0, far = maxDistance;
                 int face = -1;
+                Vector3 min = box.min, max = box.max;
                 for (int axis = 0; axis < 3; ++axis)
                 {
                     if (Mathf.Abs(direction[axis]) < 1e-6f)
                     {
-                        if (origin[axis] < box.min[axis] || origin[axis] > box.max[axis]) { far = -1; }
+                        if (origin[axis] < min[axis] || origin[axis] > max[axis]) { far = -1; }
                         continue;
                     }
-                    float t1 = (box.min[axis] - origin[axis]) / direction[axis], t2 = (box.max[axis] - origin[axis]) / direction[axis];
+                    float t1 = (min[axis] - origin[axis]) / direction[axis], t2 = (max[axis] - origin[axis]) / direction[axis];
                     if (Math.Min(t1, t2) > near) { near = Math.Min(t1, t2); face = axis; }
                     far = Math.Min(far, Math.Max(t1, t2));
                 }
@@ -127,13 +128,14 @@ namespace UnityEngine
                     if (bodyA == null && bodyB == null) { continue; }
 
                     // The overlap box; the normal is along its thinnest side, from b towards a.
+                    Vector3 aMin = a.min, aMax = a.max, bMin = b.min, bMax = b.max;
                     Vector3 point = Vector3.zero, normal = Vector3.zero;
                     float thinnest = float.MaxValue;
                     for (int axis = 0; axis < 3; ++axis)
                     {
-                        float low = Math.Max(a.min[axis], b.min[axis]), high = Math.Min(a.max[axis], b.max[axis]);
+                        float low = Math.Max(aMin[axis], bMin[axis]), high = Math.Min(aMax[axis], bMax[axis]);
                         point[axis] = (low + high) / 2;
-                        if (high - low < thinnest) { thinnest = high - low; normal = Vector3.zero; normal[axis] = a.min[axis] + a.max[axis] > b.min[axis] + b.max[axis] ? 1 : -1; }
+                        if (high - low < thinnest) { thinnest = high - low; normal = Vector3.zero; normal[axis] = aMin[axis] + aMax[axis] > bMin[axis] + bMax[axis] ? 1 : -1; }
                     }
                     if (thinnest <= 0) { continue; }
 

@@ -288,7 +288,7 @@ public class GameTests
         PlayerPrefs.SetInt("isFirstGame", 1);
         Load("Level1");
         Do("wait 4");
-        GameObject[] waypoints = GameObject.FindGameObjectWithTag("WaypointParent").GetComponent<WaypointSpeeds>().wayPointObjects;
+        GameObject[] waypoints = Find<WaypointSpeeds>("Waypoints").wayPointObjects;
         void Place(string car, int waypoint) { Find<Transform>(car).position = waypoints[waypoint].transform.position; }
         Place("PlayerCar", 4);
         Place("Rival1", 4);
@@ -391,7 +391,7 @@ public class GameTests
         while (player.isResetingCar) { Engine.Frame(); }
         Assert.False(player.isResetingCar);
         Assert.Equal(player.maxHealth, player.health);
-        GameObject[] waypoints = GameObject.FindGameObjectWithTag("WaypointParent").GetComponent<WaypointSpeeds>().wayPointObjects;
+        GameObject[] waypoints = Find<WaypointSpeeds>("Waypoints").wayPointObjects;
         int nearest = Array.FindIndex(waypoints, w => Vector3.Distance(w.transform.position, player.transform.position) < 0.01f);
         Vector3 toNext = (waypoints[(nearest + 1) % waypoints.Length].transform.position - player.transform.position).normalized;
         Assert.True(nearest >= 0 && Vector3.Dot(player.transform.forward, toNext) > 0.99f);
