@@ -199,14 +199,14 @@ public class OnScreenUI : MonoBehaviour
         for (int i = 0; i < opponentPositionScripts.Length; ++i)
         {
             int guessedPosition = 1;
-            // The player counts as ahead only if this opponent scores strictly lower.
-            if (opponentPositionScripts[i].positionalScore < positionalScoreOfPlayer)
+            // The player counts as ahead unless this opponent scores strictly higher; ties go to the player.
+            if (opponentPositionScripts[i].positionalScore <= positionalScoreOfPlayer)
             {++guessedPosition;} // Because player should never be second
 
-            // Count how many oppenents are ahead of this opponent
+            // Count how many oppenents are ahead of this opponent; of two tied, the lower index is ahead
             for (int j = 0; j < opponentPositionScripts.Length; ++j)
             {
-                if (j != i && opponentPositionScripts[j].positionalScore > opponentPositionScripts[i].positionalScore)
+                if (j != i && (opponentPositionScripts[j].positionalScore > opponentPositionScripts[i].positionalScore || (opponentPositionScripts[j].positionalScore == opponentPositionScripts[i].positionalScore && j < i)))
                 {++guessedPosition;}
             }
 
