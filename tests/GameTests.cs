@@ -10,7 +10,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Plays the example's scenes through the host's commands, one short test a job (J1 to J13 of the design),
+/// Plays the example's scenes through the host's commands, one short test a job,
 /// then the rules the jobs rest on.
 /// </summary>
 public class GameTests
@@ -67,7 +67,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J1_FirstStartGrantsCashAndTheMenuShowsCashAndStars()
+    public void FirstStartGrantsCashAndTheMenuShowsCashAndStars()
     {
         Load("MainMenu");
         Assert.Contains("CashText: 5,000", Screen);
@@ -92,7 +92,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J2_ChoosingAndBuyingACar()
+    public void ChoosingAndBuyingACar()
     {
         Load("MainMenu");
         Assert.DoesNotContain("UnlockCostText", Screen);
@@ -109,7 +109,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J3_UpgradesCostCashRaiseTheLevelAndStrengthenThePlayersCar()
+    public void UpgradesCostCashRaiseTheLevelAndStrengthenThePlayersCar()
     {
         Load("MainMenu");
         Do("EnableUpgradeMenu", "SelectUpgradeButton 0", "UpgradeButton", "SelectUpgradeButton 1", "UpgradeButton", "SelectUpgradeButton 2", "UpgradeButton");
@@ -145,7 +145,7 @@ public class GameTests
     [InlineData("PurchaseCASH_57_500", 57500)]
     [InlineData("PurchaseCASH_125_000", 125000)]
     [InlineData("PurchaseCASH_300_000", 300000)]
-    public void J4_StoreAddsCashOnlyForAPaidPurchase(string product, int cash)
+    public void StoreAddsCashOnlyForAPaidPurchase(string product, int cash)
     {
         Load("MainMenu");
         Do("ShowBuyCashMenu", product);
@@ -156,7 +156,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J5_MenusBackButtonDifficultyAndLinks()
+    public void MenusBackButtonDifficultyAndLinks()
     {
         Load("MainMenu");
         Do("ShowStarsMenu");
@@ -183,7 +183,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J6_CashReminderAndRateUsShowOnce()
+    public void CashReminderAndRateUsShowOnce()
     {
         PlayerPrefs.SetInt("gamesPlayed", 1);
         PlayerPrefs.SetInt("numberOfStars", 15);
@@ -196,7 +196,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J7_PanReachesEachPositionTutorialHoldsItThenCountdownFreesTheCars()
+    public void PanReachesEachPositionTutorialHoldsItThenCountdownFreesTheCars()
     {
         Load("Level1");
         Transform camera = Find<Transform>("MainCamera");
@@ -228,7 +228,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J7_BoostOfferAfterFourRacesWithoutAWin()
+    public void BoostOfferAfterFourRacesWithoutAWin()
     {
         PlayerPrefs.SetInt("isFirstGame", 1);
         PlayerPrefs.SetInt("gamesWithoutWin", 4);
@@ -246,7 +246,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J8_HeldControlsDriveThePlayerRivalsFollowTheWaypointsCameraFollows()
+    public void HeldControlsDriveThePlayerRivalsFollowTheWaypointsCameraFollows()
     {
         CarController player = RaceFromGo();
         Vector3 start = player.transform.position;
@@ -268,7 +268,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J9_HudShowsPositionLapTimeLeadHealthBarsAndLapBanner()
+    public void HudShowsPositionLapTimeLeadHealthBarsAndLapBanner()
     {
         CarController player = RaceFromGo();
         Do("hold Vertical 1", "wait 2");
@@ -306,7 +306,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J10_CheckpointsInOrderCountLapsAndThePlayersFinishShowsTheResults()
+    public void CheckpointsInOrderCountLapsAndThePlayersFinishShowsTheResults()
     {
         PlayerPrefs.SetString("difficulty", "medium");
         RaceFromGo();
@@ -375,7 +375,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J11_HitsCostHealthSparkAndAWreckIsResetOntoTheTrack()
+    public void HitsCostHealthSparkAndAWreckIsResetOntoTheTrack()
     {
         CarController player = RaceFromGo();
         Ram();
@@ -398,7 +398,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J12_PauseResumeRetryAndBackToTheMenu()
+    public void PauseResumeRetryAndBackToTheMenu()
     {
         RaceFromGo();
         Do("PauseGame", "wait 1");
@@ -417,7 +417,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J13_TreesStandOnTheGroundWithARandomYaw()
+    public void TreesStandOnTheGroundWithARandomYaw()
     {
         Load("Level1");
         Transform[] trees = Enumerable.Range(0, 3).Select(i => Find<Transform>("Tree" + i)).ToArray();
