@@ -78,7 +78,7 @@ public class CameraFollow : MonoBehaviour
     /// </summary>
     public IEnumerator PanCameraBeforeGame()
     {    
-        float threshHoldDistance = 1;   
+        float thresholdDistance = 1;   
         float heightOffGround = 1.5f;
         transform.position = beforeGamePositions[0].position; transform.rotation = beforeGamePositions[0].rotation;
 
@@ -86,15 +86,15 @@ public class CameraFollow : MonoBehaviour
         for (int targetIndex = 1; targetIndex < beforeGamePositions.Length; ++targetIndex)
         {
             float currentDist = float.MaxValue;
-            while (currentDist > threshHoldDistance)
+            while (currentDist > thresholdDistance)
             {
                 // Movement is flat on XZ; height is set from the ground below, and arrival is
                 // judged on XZ distance only.
-                Vector3 displaceMent = beforeGamePositions[targetIndex].position - transform.position; displaceMent.y = 0;
-                Vector3 movement = displaceMent.normalized * panSpeed * Time.fixedDeltaTime;
+                Vector3 displacement = beforeGamePositions[targetIndex].position - transform.position; displacement.y = 0;
+                Vector3 movement = displacement.normalized * panSpeed * Time.fixedDeltaTime;
                 // Fraction of the remaining distance covered this step, used so rotation reaches
                 // the target pose at the same moment as position.
-                float t = movement.magnitude / displaceMent.magnitude;
+                float t = movement.magnitude / displacement.magnitude;
 
                 newPos = transform.position + movement;
                 newPos.y = GetHeightOfGround() + heightOffGround;
