@@ -95,7 +95,7 @@ public class PositionTracker : MonoBehaviour
         }
     }
 
-    public int GetNextWaypointIndex()
+    public int GetNearestWaypointIndex()
     {
         return (waypointSpeedsScript.GetNearestWaypointIndex(carRb.position));
     }
@@ -108,7 +108,7 @@ public class PositionTracker : MonoBehaviour
     float GetPositionalScore()
     {
         float lapLead = currentLap * 1000;
-        nearestIndex = GetNextWaypointIndex();
+        nearestIndex = GetNearestWaypointIndex();
 
         lapLead += nearestIndex;
 
