@@ -75,8 +75,7 @@ public class ResultPage : MonoBehaviour
 
         PlayerPrefs.SetInt("gamesPlayed", PlayerPrefs.GetInt("gamesPlayed", 0) + 1);
 
-        int position = playerPosition;
-        string positionText = position.ToString();
+        string positionText = playerPosition.ToString();
         if (playerPosition == 1) 
         { 
             positionText += "st"; 
@@ -95,22 +94,22 @@ public class ResultPage : MonoBehaviour
         yield return new WaitForSeconds(4);
         playerPositionText.text = string.Empty;
 
-        Debug.Log(position);
+        Debug.Log(playerPosition);
         string difficulty = PlayerPrefs.GetString("difficulty");
         int cashGained;
         if (difficulty.Equals("easy"))
         {
             // Indexed by place minus one; a place beyond the array length throws.
-            cashGained = easyPricesPerPosition[position - 1];
+            cashGained = easyPricesPerPosition[playerPosition - 1];
         }
         else if (difficulty.Equals("medium"))
         {
-            cashGained = mediumPricesPerPosition[position - 1];
+            cashGained = mediumPricesPerPosition[playerPosition - 1];
         }
         else
         {
             // Any difficulty besides "easy" or "medium", including unset, pays the hard rate.
-            cashGained = hardPricesPerPosition[position - 1];
+            cashGained = hardPricesPerPosition[playerPosition - 1];
         }
 
         // Every finish gets a flat 200 on top of the place prize.
@@ -123,7 +122,7 @@ public class ResultPage : MonoBehaviour
 
         // Moves the highlight down 80 units per place to sit behind the player's row in the times
         // list.
-        int changeInY = (position - 1) * -80;
+        int changeInY = (playerPosition - 1) * -80;
         RectTransform rectTransform = behindPlayerTime.GetComponent<RectTransform>();
         rectTransform.offsetMin = new Vector2(2.5f, 405 + changeInY);
         rectTransform.offsetMax = new Vector2(0, -85 + changeInY);
