@@ -101,7 +101,7 @@ public class ButtonFunctions : MonoBehaviour
             {
                 cashString = cash.ToString();
             }
-            cashText.text = cashString.ToString();
+            cashText.text = cashString;
         }
         if (starsText != null)
         {
