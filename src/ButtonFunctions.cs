@@ -38,7 +38,7 @@ public class ButtonFunctions : MonoBehaviour
 
     void Update()
     {
-        UpdateCashAndStartTexts();      
+        UpdateCashAndStarsTexts();      
     }
 
     void ShowCashReminder()
@@ -67,7 +67,7 @@ public class ButtonFunctions : MonoBehaviour
         }
     }
 
-    public void UpdateCashAndStartTexts()
+    public void UpdateCashAndStarsTexts()
     {
         if (cashText != null)
         {
@@ -270,7 +270,7 @@ public class ButtonFunctions : MonoBehaviour
             default:
                 break;
         }
-        UpdateCashAndStartTexts();
+        UpdateCashAndStarsTexts();
         upgradeMenuScript.UpdateUpgradeTexts();
     }
 
